@@ -19,7 +19,7 @@ namespace SpeechLib
 
 	public enum SpeechAudioFormatType
 	{
-		SAFT16kHz16BitMono = 18
+		SAFT16kHz16BitMono
 	}
 
 	public class SpAudioFormat
