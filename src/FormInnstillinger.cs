@@ -616,6 +616,7 @@ namespace LingSpeak
 					// speed, but the exception reaches the caller.
 					stemmenavn = (string)nk.GetValue("Stemme");
 					hastighet = (int)nk.GetValue("Hastighet");
+					nk.Close();
 				}
 				finally
 				{
@@ -639,6 +640,7 @@ namespace LingSpeak
 					nk.SetValue("Stemme", stemmenavn, RegistryValueKind.String);
 					nk.SetValue("Hastighet", hastighet, RegistryValueKind.DWord);
 					nk.Flush();
+					nk.Close();
 				}
 				catch (Exception) { }
 			}
