@@ -211,6 +211,7 @@ namespace LingSpeak
 			{
 				avregisterUtklippstavleabbonent();
 				avregistrerStemme();
+				Systemtrauikon.Dispose();
 			}
 		}
 

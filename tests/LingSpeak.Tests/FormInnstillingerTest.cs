@@ -136,6 +136,8 @@ namespace LingSpeak.Tests
 		{
 			Nabo nabo = NyNabo();
 			FormInnstillinger f = Start();
+			bool ikonetFrigitt = false;
+			Felt<NotifyIcon>(f, "Systemtrauikon").Disposed += (s, e) => ikonetFrigitt = true;
 			bool tidenUte = false;
 			Timer avslutt = new Timer { Interval = 100 };
 			Timer vakt = new Timer { Interval = 10000 };
@@ -159,6 +161,7 @@ namespace LingSpeak.Tests
 
 			Assert.False(tidenUte);
 			Assert.True(f.IsDisposed);
+			Assert.True(ikonetFrigitt);
 			Assert.Null(Felt<SpVoice>(f, "stemmen"));
 			nabo.Meldinger.Clear();
 			Kopier("Etter avslutt.");

@@ -49,9 +49,6 @@ namespace LingSpeak.Tests
 			FormInnstillinger f = new FormInnstillinger();
 			iKjeden.Add(() =>
 			{
-				// Mono's NotifyIcon does not join the form's container, so the form's Dispose
-				// leaves it to a finalizer, which fails once X is closed.
-				Felt<NotifyIcon>(f, "Systemtrauikon").Dispose();
 				if (!f.IsDisposed)
 				{
 					f.GetType().GetField("overstyrLukkeknapp", Privat).SetValue(f, false);
