@@ -260,7 +260,7 @@ namespace LingSpeak
         private static String windowserversnavnFor60(OSVERSIONINFOEX osVersjonsinfo)
         {
             // Only 6.0 gets the Longhorn label. Every other 6.x minor gets the plain name.
-            if(osVersjonsinfo.dwMajorVersion == 6 && osVersjonsinfo.dwMinorVersion == 0)
+            if(osVersjonsinfo.dwMajorVersion == VER_OS_VISTA_LONGHORN && osVersjonsinfo.dwMinorVersion == 0)
 	    {
 		return "Windows Server (Longhorn)";
 	    }
@@ -277,7 +277,7 @@ namespace LingSpeak
         /// <returns>Navn for Windows-versjon,Vista/Longhorn som <c>String</c>.</returns>
         private static String windowsnavnFor60(OSVERSIONINFOEX osVersjonsinfo)
         {
-            if(osVersjonsinfo.dwMajorVersion == 6 && osVersjonsinfo.dwMinorVersion == 0)
+            if(osVersjonsinfo.dwMajorVersion == VER_OS_VISTA_LONGHORN && osVersjonsinfo.dwMinorVersion == 0)
 	    {
 		return "Windows Vista";
             }
@@ -296,7 +296,7 @@ namespace LingSpeak
         {
             // This is the fallback edition used when GetProductInfo reports Unlicensed. Outside
             // 6.0 it adds no edition text.
-            if(osVersjonsinfo.dwMajorVersion == 6 && osVersjonsinfo.dwMinorVersion == 0)
+            if(osVersjonsinfo.dwMajorVersion == VER_OS_VISTA_LONGHORN && osVersjonsinfo.dwMinorVersion == 0)
 	    {
 		if((osVersjonsinfo.wSuiteMask & VER_SUITE_PERSONAL) == VER_SUITE_PERSONAL)
                 {
