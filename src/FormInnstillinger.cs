@@ -335,7 +335,7 @@ namespace LingSpeak
 				// format when the stream is assigned.
 				stemmen.AllowAudioOutputFormatChangesOnNextSet = false;
 				utstroem.Format.Type = SpeechAudioFormatType.SAFT16kHz16BitMono;
-				stemmen.AudioOutputStream = utstroem as ISpeechBaseStream;
+				stemmen.AudioOutputStream = utstroem;
 			}
 		}
 
