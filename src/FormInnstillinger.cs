@@ -289,14 +289,14 @@ namespace LingSpeak
 				stemmen.Speak(tekst, SpeechLib.SpeechVoiceSpeakFlags.SVSFlagsAsync | 
 									 SpeechLib.SpeechVoiceSpeakFlags.SVSFPurgeBeforeSpeak);
 			}
-			catch (Exception oe)
+			catch (Exception unntak)
 			{
-				MessageBox.Show("Felmelding: " + oe.Message);
-				Exception omse = oe.InnerException;
-				while (omse != null)
+				MessageBox.Show("Felmelding: " + unntak.Message);
+				Exception indreUnntak = unntak.InnerException;
+				while (indreUnntak != null)
 				{
-					MessageBox.Show("Felmelding (inner): " + omse.Message);
-					omse = omse.InnerException;
+					MessageBox.Show("Felmelding (inner): " + indreUnntak.Message);
+					indreUnntak = indreUnntak.InnerException;
 				}
 			}
 		}
